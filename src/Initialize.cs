@@ -58,13 +58,14 @@ namespace RalleVio
         }
 
         /// <summary>
-        /// Unity calls this every frame; only the F3 and F4 debug spawns are polled here, so the F5
-        /// spawn in AnatomyTextbook never fires.
+        /// Unity calls this every frame; it polls the F3, F4 and F5 debug spawns.
         /// </summary>
         private void Update()
         {
             Items.MicrobialBullets.Update();
             Items.Biomissiles.Update();
+            Items.AnatomyTextbook.Update();
+            Items.SourSaltShaker.Update();
         }
     }
 }

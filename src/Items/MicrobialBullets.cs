@@ -204,9 +204,8 @@ namespace RalleVio.Items
             {
                 ProcTypeAPI.AddModdedProc(ref damageInfo.procChainMask, MicrobialBulletsProcType);
             }
-            else
+            else if (damageInfo.inflictor == null)
             {
-                // This logs for every untagged hit on the server, not only for a null inflictor.
                 Log.Error("inflictor was null");
             }
 
@@ -248,9 +247,9 @@ namespace RalleVio.Items
             // Prevent further recursion
             if (ProcTypeAPI.HasModdedProc(damageInfo.procChainMask, MicrobialBulletsProcType))
                 return;
-            // The roll is 1 + 2 * itemCount * procCoefficient percent: 2 items at coefficient 1
-            // give 5 percent, and at 0.5 give 3 percent. The 1 is not scaled.
-            if (Util.CheckRoll(1 + (2 * itemCount) * damageInfo.procCoefficient, attacker.master))
+            // The roll is (1 + 2 * itemCount) * procCoefficient percent: 2 items at coefficient 1
+            // give 5 percent, and at 0.5 give 2.5 percent.
+            if (Util.CheckRoll((1 + (2 * itemCount)) * damageInfo.procCoefficient, attacker.master))
             {
                 CharacterBody component = victim.GetComponent<CharacterBody>();
                 // Only a living victim gets a fake kill, so a hit that really killed it does not

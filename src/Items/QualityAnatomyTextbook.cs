@@ -101,9 +101,9 @@ namespace RalleVio.Items
                 return;
 
             ItemQualities.ItemQualityCounts anatomyTextbookItemCounts = attacker.inventory.GetItemCountsEffective(AnatomyTextbookItemGroup);
-            // Only the Legendary term is scaled by the proc coefficient. One Epic and one
-            // Legendary at coefficient 0.5 give 0.4 + 0.4 = 0.8 seconds.
-            double extend_for_time = (anatomyTextbookItemCounts.UncommonCount * 0.1) + (anatomyTextbookItemCounts.RareCount * 0.2) + (anatomyTextbookItemCounts.EpicCount * 0.4) + (anatomyTextbookItemCounts.LegendaryCount * 0.8 * damageInfo.procCoefficient);
+            // The whole sum is scaled by the proc coefficient. One Epic and one Legendary at
+            // coefficient 0.5 give (0.4 + 0.8) * 0.5 = 0.6 seconds.
+            double extend_for_time = ((anatomyTextbookItemCounts.UncommonCount * 0.1) + (anatomyTextbookItemCounts.RareCount * 0.2) + (anatomyTextbookItemCounts.EpicCount * 0.4) + (anatomyTextbookItemCounts.LegendaryCount * 0.8)) * damageInfo.procCoefficient;
 
             if (attacker.timedBuffs == null)
                 return;

@@ -27,42 +27,42 @@ namespace RalleVio.Items
             QualityContentManager.LoadContentAsync += loadContent;
 
             LanguageAPI.Add(
-                "ITEM_DRADATIX_BIOMISSILEES_UNCOMMON_PICKUP",
+                "ITEM_DRADATIX_BIOMISSILES_UNCOMMON_PICKUP",
                 "{0}\n<sprite name=\"Quality\"> Increases the proc coeffecient."
                 );
 
             LanguageAPI.Add(
-                "ITEM_DRADATIX_BIOMISSILEES_RARE_PICKUP",
+                "ITEM_DRADATIX_BIOMISSILES_RARE_PICKUP",
                 "{0}\n<sprite name=\"Quality\"> Increases the proc coeffecient."
                 );
 
             LanguageAPI.Add(
-                "ITEM_DRADATIX_BIOMISSILEES_EPIC_PICKUP",
+                "ITEM_DRADATIX_BIOMISSILES_EPIC_PICKUP",
                 "{0}\n<sprite name=\"Quality\"> Increases the proc coeffecient."
                 );
 
             LanguageAPI.Add(
-                "ITEM_DRADATIX_BIOMISSILEES_LEGENDARY_PICKUP",
+                "ITEM_DRADATIX_BIOMISSILES_LEGENDARY_PICKUP",
                 "{0}\n<sprite name=\"Quality\"> Increases the proc coeffecient."
                 );
 
             LanguageAPI.Add(
-                "ITEM_DRADATIX_BIOMISSILEES_UNCOMMON_DESC",
+                "ITEM_DRADATIX_BIOMISSILES_UNCOMMON_DESC",
                 "{0}\nIncreases the proc coeffecient of Biomissiles by 0.1 <style=cStack>(+0.1 per stack)</style>"
                 );
 
             LanguageAPI.Add(
-                "ITEM_DRADATIX_BIOMISSILEES_RARE_DEC",
+                "ITEM_DRADATIX_BIOMISSILES_RARE_DESC",
                 "{0}\nIncreases the proc coeffecient of Biomissiles by 0.1 <style=cStack>(+0.2 per stack)</style>"
                 );
 
             LanguageAPI.Add(
-                "ITEM_DRADATIX_BIOMISSILEES_EPIC_DESC",
+                "ITEM_DRADATIX_BIOMISSILES_EPIC_DESC",
                 "{0}\nIncreases the proc coeffecient of Biomissiles by 0.1 <style=cStack>(+0.4 per stack)</style>"
                 );
 
             LanguageAPI.Add(
-                "ITEM_DRADATIX_BIOMISSILEES_LEGENDARY_DESC",
+                "ITEM_DRADATIX_BIOMISSILES_LEGENDARY_DESC",
                 "{0}\nIncreases the proc coeffecient of Biomissiles by 0.1 <style=cStack>(+0.8 per stack)</style>"
                 );
         }
