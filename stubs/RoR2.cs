@@ -145,7 +145,7 @@ namespace RoR2
 
         public CharacterBody SpawnBody(Vector3 position)
         {
-            bodyInstanceObject = new GameObject(name + "Body");
+            bodyInstanceObject = new GameObject(gameObject.name + "Body");
             bodyInstanceObject.transform.position = position;
             CharacterBody body = bodyInstanceObject.AddComponent<CharacterBody>();
             body.master = this;
@@ -187,7 +187,7 @@ namespace RoR2
         public HurtBox mainHurtBox;
         public float levelMaxHealth = 100f;
         public float damage = 12f;
-        public float baseCrit = 1f;
+        private const float baseCrit = 1f;
         public List<TimedBuff> timedBuffs = new List<TimedBuff>();
 
         public Inventory inventory => master ? master.inventory : null;

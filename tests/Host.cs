@@ -27,7 +27,14 @@ namespace Tests
 
         public static Initialize Plugin => plugin.Value;
 
-        public static string LoadLog => Plugin != null ? loadLog : null;
+        public static string LoadLog
+        {
+            get
+            {
+                _ = Plugin;
+                return loadLog;
+            }
+        }
 
         public static string Capture(Action action)
         {
