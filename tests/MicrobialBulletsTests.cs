@@ -44,6 +44,27 @@ namespace Tests
         }
 
         [Fact]
+        public void A_kill_effect_that_throws_does_not_stop_later_procs()
+        {
+            CharacterBody attacker = Host.Body((Bullets, 50), ("DRADATIX_ANATOMY_TEXTBOOK", 1));
+            On.RoR2.GlobalEventManager.hook_OnCharacterDeath failing = (orig, self, report) => throw new InvalidOperationException();
+            On.RoR2.GlobalEventManager.OnCharacterDeath += failing;
+            try
+            {
+                Assert.Throws<InvalidOperationException>(() => Host.Hit(attacker, Host.Body().gameObject));
+            }
+            finally
+            {
+                On.RoR2.GlobalEventManager.OnCharacterDeath -= failing;
+            }
+
+            Host.Hit(attacker, Host.Body().gameObject);
+
+            Assert.Equal(1, attacker.GetBuffCount(AnatomyTextbook.KnowledgeBuff));
+            Assert.Null(new GameObject().AddComponent<DelayBlast>().GetComponent<MicrobialBulletsMarker>());
+        }
+
+        [Fact]
         public void Blasts_and_projectiles_made_by_the_fake_kill_are_marked_and_their_damage_is_tagged()
         {
             CharacterBody attacker = Host.Body((Bullets, 50));

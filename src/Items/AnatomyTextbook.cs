@@ -174,14 +174,14 @@ namespace RalleVio.Items
             if (Input.GetKeyDown(KeyCode.F5))
             {
                 // This gets the player body's position. 
-                // We use [0] to get the first player's body.
+                // We use [0] to get the first player's body; nothing drops without one.
+                if (PlayerCharacterMasterController.instances.Count == 0 || !PlayerCharacterMasterController.instances[0].master.GetBodyObject()) return;
                 Transform transform = PlayerCharacterMasterController.instances[0].master.GetBodyObject().transform;
 
                 //This writes to the log. This can be found in (Steam File Location)\Risk of Rain 2\BepInEx\LogOutput.log
                 //Useful to track issues.
                 Log.Info($"Player pressed F5. Spawning our AnatomyTextbook at coordinates {transform.position}");
-                // Drops the pickup in front of the first player with a forward speed of 20; this
-                // throws if no player body exists.
+                // Drops the pickup in front of the first player with a forward speed of 20.
                 PickupDropletController.CreatePickupDroplet(PickupCatalog.FindPickupIndex(ItemDef.itemIndex), transform.position, transform.forward * 20f);
             }
         }

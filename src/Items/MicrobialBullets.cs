@@ -265,12 +265,17 @@ namespace RalleVio.Items
                     // Create a fake DamageReport and fire a Global.OnKill.
                     DamageReport damageReport = new DamageReport(procChainDamageInfo, component.healthComponent, procChainDamageInfo.damage, component.healthComponent.combinedHealth);
                     isFiringFakeDeathReport = true;
-                    // Calling OnCharacterDeath directly runs every on-kill hook, AnatomyTextbook's
-                    // Knowledge grant included, against a victim that is still alive.
-                    GlobalEventManager.instance.OnCharacterDeath(damageReport);
-                    // No try/finally here: an exception in the death event would leave the flag
-                    // set and block every later proc.
-                    isFiringFakeDeathReport = false;                    
+                    try
+                    {
+                        // Calling OnCharacterDeath directly runs every on-kill hook, AnatomyTextbook's
+                        // Knowledge grant included, against a victim that is still alive.
+                        GlobalEventManager.instance.OnCharacterDeath(damageReport);
+                    }
+                    finally
+                    {
+                        // Cleared even when a hook throws, so later procs still fire.
+                        isFiringFakeDeathReport = false;
+                    }
                 }
             }
         }

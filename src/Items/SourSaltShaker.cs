@@ -137,7 +137,7 @@ namespace RalleVio.Items
                         procCoefficient = 0.0f,
                         damageColorIndex = DamageColorIndex.Bleed,
                         procChainMask = default(ProcChainMask),
-                        damageType = DamageType.VoidDeath,
+                        damageType = DamageType.Generic,
                     };
                     // This runs regardless of whether the attacker holds the item, so salt already
                     // applied keeps working.
@@ -179,7 +179,8 @@ namespace RalleVio.Items
         {
             if (Input.GetKeyDown(KeyCode.F5))
             {
-                // Assumes a first player whose body currently exists.
+                // Nothing drops without a first player whose body currently exists.
+                if (PlayerCharacterMasterController.instances.Count == 0 || !PlayerCharacterMasterController.instances[0].master.GetBodyObject()) return;
                 var player = PlayerCharacterMasterController.instances[0].master.GetBodyObject().transform;
                 Log.Info(string.Format("Player pressed F5. Spawning our SourSaltShaker at coordinates {0}", player.position));
                 PickupDropletController.CreatePickupDroplet(PickupCatalog.FindPickupIndex(ItemDef.itemIndex), player.position, player.forward * 20f);
