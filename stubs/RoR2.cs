@@ -40,7 +40,6 @@ namespace RoR2
     public enum DamageType
     {
         Generic,
-        VoidDeath,
     }
 
     public class ItemTierDef : ScriptableObject
@@ -244,11 +243,6 @@ namespace RoR2
             }
             CharacterBody attackerBody = damageInfo.attacker ? damageInfo.attacker.GetComponent<CharacterBody>() : null;
             float damage = damageInfo.crit ? damageInfo.damage * (attackerBody ? attackerBody.critMultiplier : 2f) : damageInfo.damage;
-            // The void death type kills outright, whatever the damage.
-            if (damageInfo.damageType == DamageType.VoidDeath)
-            {
-                damage = combinedHealth;
-            }
             float healthBefore = combinedHealth;
             health -= damage;
             if (!alive)
