@@ -206,10 +206,8 @@ namespace RalleVio.Items
             Log.Info("Biomissiles proc fired!");
 
             // Mark this damage chain so future hits don't trigger this effect again
-            DamageInfo damageInfoWithProc = damageInfo;
-            // DamageInfo is a class, so this copy is the same object and the tag goes onto the
-            // original hit's procChainMask too, which the missiles then inherit.
-            ProcTypeAPI.AddModdedProc(ref damageInfoWithProc.procChainMask, BiomissilesProcType);
+            // The tag goes onto the original hit's procChainMask, which the missiles then inherit.
+            ProcTypeAPI.AddModdedProc(ref damageInfo.procChainMask, BiomissilesProcType);
 
             // Calculate missile count: 1 base missile, and 1 extra per stack
             int missileCount = 1 + itemCount; // 1 Biomissile at first, +1 per stack

@@ -258,12 +258,10 @@ namespace RalleVio.Items
                 {
                     // Mark the damage chain so it doesn't proc again.
                     Log.Info("Microbial Bullets proc fired!");
-                    DamageInfo procChainDamageInfo = damageInfo;
-                    // This is the same DamageInfo object, so the tag also goes onto the original
-                    // hit's procChainMask.
-                    ProcTypeAPI.AddModdedProc(ref procChainDamageInfo.procChainMask, MicrobialBulletsProcType);
+                    // The tag goes onto the original hit's procChainMask.
+                    ProcTypeAPI.AddModdedProc(ref damageInfo.procChainMask, MicrobialBulletsProcType);
                     // Create a fake DamageReport and fire a Global.OnKill.
-                    DamageReport damageReport = new DamageReport(procChainDamageInfo, component.healthComponent, procChainDamageInfo.damage, component.healthComponent.combinedHealth);
+                    DamageReport damageReport = new DamageReport(damageInfo, component.healthComponent, damageInfo.damage, component.healthComponent.combinedHealth);
                     isFiringFakeDeathReport = true;
                     try
                     {
