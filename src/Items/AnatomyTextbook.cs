@@ -152,8 +152,8 @@ namespace RalleVio.Items
                 // nothing.
                 if (attackerBody && attackerBody.inventory && victimBody)
                 {
-                    var n = attackerBody.inventory.GetItemCount(ItemDef.itemIndex);
-                    if (n > 0)
+                    var itemCount = attackerBody.inventory.GetItemCount(ItemDef.itemIndex);
+                    if (itemCount > 0)
                     {
                         // Each kill adds one stack with its own 10 second timer; the item count
                         // scales the bonus, not the stacks gained.

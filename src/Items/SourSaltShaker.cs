@@ -128,7 +128,7 @@ namespace RalleVio.Items
                     var stackCount = victimBody.GetBuffCount(SaltBuff);
                     // Damage is 10% of the attacker's damage per stack, e.g. 4 stacks and 20
                     // damage give 8.
-                    DamageInfo damageInfo1 = new DamageInfo
+                    DamageInfo saltDamageInfo = new DamageInfo
                     {
                         attacker = damageInfo.attacker,
                         inflictor = damageInfo.attacker,
@@ -141,7 +141,7 @@ namespace RalleVio.Items
                     };
                     // This runs regardless of whether the attacker holds the item, so salt already
                     // applied keeps working.
-                    victimBody.healthComponent.TakeDamage(damageInfo1);
+                    victimBody.healthComponent.TakeDamage(saltDamageInfo);
                 }
             }
 
