@@ -116,7 +116,7 @@ namespace RalleVio.Items
 
                             // For example 3 salt, 0.1 multi and a crit multiplier of 2 give damage
                             // * 3 * 0.05, which is 15% more.
-                            damageInfo.damage += damageInfo.damage * (float)count * (saltDamageMulti / (crit));
+                            damageInfo.damage += damageInfo.damage * count * (saltDamageMulti / crit);
                         }
 
                     }
