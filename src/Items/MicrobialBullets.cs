@@ -101,11 +101,6 @@ namespace RalleVio.Items
             //Mandatory Assests, Cannot Be Null or Game will crash
             ItemDef.pickupModelPrefab = Addressables.LoadAssetAsync<GameObject>("RoR2/Base/Mystery/PickupMystery.prefab").WaitForCompletion(); // Assigns the model prefab. It is the model used on the 3d pickup.
 
-            // These repeat the values set a few lines above and change nothing.
-            ItemDef.canRemove = true; // Assigns the flag that determines whether an item can be removed. Acceptable values are true and false
-
-            ItemDef.hidden = false; // Assigns the flag that determines whether an item can be seen. Acceptable values are true and false
-
             // Create a new ItemDisplayRuleDict named rules. This dictionary's keys are a list of all survivors, and the values are an array of all the ItemDisplayRules the survivor has.
             // Item Display Rules control how items appear on survivor's bodies, and how they are scaled
 
